@@ -1,0 +1,54 @@
+using TELTATRO.CQRS.Core.Base;
+using TELTATRO.CRM.Core.Domain.EmailSync.Model.EmailSyncParts;
+using TELTATRO.CRM.Core.Domain.Inbox.Model.InboxParts;
+
+namespace TELTATRO.CRM.Core.Domain.EmailSync.Commands
+{
+    /// <summary>
+    /// LinkSource defaults to empty rather than null when not set.
+    /// </summary>
+    public class LinkEmailToOpportunity : DomainCommand
+    {
+        public Guid OpportunityAggregateID { get; set; }
+        public string LinkSource { get; set; } = "";
+        public int Confidence { get; set; }
+        public string LinkReason { get; set; }
+    }
+
+    /// <summary>
+    /// CcEmails, ConversationID, WebLink and MatchedOrgCode may be null; the other string fields
+    /// default to empty.
+    /// </summary>
+    public class CreateSyncedEmail : DomainCommand
+    {
+        public string GraphMessageID { get; set; } = "";
+        public string Subject { get; set; } = "";
+        public string FromEmail { get; set; } = "";
+        public string FromName { get; set; } = "";
+        public string ToEmails { get; set; } = "";
+        public string CcEmails { get; set; }
+        public string BodyPreview { get; set; } = "";
+        public string BodyHTML { get; set; } = "";
+        public EmailDirection Direction { get; set; }
+        public DateTime ReceivedDateUTC { get; set; }
+        public string ConversationID { get; set; }
+        public string WebLink { get; set; }
+        public bool HasAttachments { get; set; }
+        public Guid? MatchedContactID { get; set; }
+        public string MatchedOrgCode { get; set; }
+    }
+
+    /// <summary>
+    /// Confidence may be null, meaning no score, unlike the required confidence on
+    /// LinkEmailToOpportunity.
+    /// </summary>
+    public class UpdateSyncedEmailStatus : DomainCommand
+    {
+        public EmailSyncStatus Status { get; set; }
+        public SortedAsType SortedAs { get; set; }
+        public Guid? SortedEntityID { get; set; }
+        public string ProcessingNotes { get; set; }
+        public string ProposedActions { get; set; }
+        public int? Confidence { get; set; }
+    }
+}
