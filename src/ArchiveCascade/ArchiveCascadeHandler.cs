@@ -34,13 +34,13 @@ namespace TELTATRO.CRM.Core.Domain.ArchiveCascade
         /// tenant.
         /// </summary>
         private readonly IEntityRepositoryCache<QueuedAction, Guid> _actionRepoCache;
-        private readonly IEntityRepositoryCache<Commitment, Guid> _commitmentRepoCache;
+        private readonly IEntityRepositoryCache<TELTATRO.CRM.Core.Model.Commitment, Guid> _commitmentRepoCache;
 
         public ArchiveCascadeHandler(
             ICommandSender commandSender,
             IEntityRepositoryCache<OpportunityRecord, Guid> oppRepoCache,
             IEntityRepositoryCache<QueuedAction, Guid> actionRepoCache,
-            IEntityRepositoryCache<Commitment, Guid> commitmentRepoCache)
+            IEntityRepositoryCache<TELTATRO.CRM.Core.Model.Commitment, Guid> commitmentRepoCache)
         {
             _commandSender = commandSender;
             _oppRepoCache = oppRepoCache;

@@ -121,4 +121,24 @@ namespace TELTATRO.CRM.Core.Domain.Account.Commands
         /// </summary>
         public string LeadNotes { get; set; } = "";
     }
+
+    /// <summary>
+    /// At least one value must be supplied; a null or blank value keeps the current one.
+    /// </summary>
+    public class ReclassifyAccount : DomainCommand
+    {
+        public AccountStatus? AccountStatus { get; set; }
+        public AccountUrgency? AccountUrgency { get; set; }
+        public string? Group { get; set; }
+    }
+
+    /// <summary>
+    /// At least one ID must be supplied; a null ID keeps the current link.
+    /// </summary>
+    public class LinkAccountContacts : DomainCommand
+    {
+        public Guid? PrimaryContactID { get; set; }
+        public Guid? BillingContactID { get; set; }
+        public Guid? TechnicalPrimaryContactID { get; set; }
+    }
 }

@@ -111,4 +111,14 @@ namespace TELTATRO.CRM.Core.Domain.Account.Events
     {
         public string LeadNotes { get; set; } = "";
     }
+
+    /// <summary>
+    /// Carries the full classification after merging, so Apply can overwrite all three fields.
+    /// </summary>
+    public class AccountReclassified : DomainEvent
+    {
+        public AccountStatus AccountStatus { get; set; }
+        public AccountUrgency? AccountUrgency { get; set; }
+        public string? Group { get; set; }
+    }
 }

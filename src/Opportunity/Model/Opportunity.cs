@@ -10,7 +10,6 @@
 using TELTATRO.CQRS.Core.Base;
 using TELTATRO.CQRS.Core.CQRS;
 using TELTATRO.CQRS.Core.Exceptions;
-using TELTATRO.CQRS.Core.Model;
 using TELTATRO.CRM.Core.Domain.Account.Model.AccountParts;
 using TELTATRO.CRM.Core.Domain.Opportunity.Commands;
 using TELTATRO.CRM.Core.Domain.Opportunity.Events;

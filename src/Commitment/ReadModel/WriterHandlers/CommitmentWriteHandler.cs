@@ -19,9 +19,9 @@ namespace TELTATRO.CRM.Core.Domain.Commitment.ReadModel.WriterHandlers
         ISubscribeToAsync<CommitmentCancelled>,
         ISubscribeToAsync<CommitmentDeadlineUpdated>
     {
-        private readonly IEntityRepositoryCache<Model.Commitment, Guid> _repositoryCache;
+        private readonly IEntityRepositoryCache<TELTATRO.CRM.Core.Model.Commitment, Guid> _repositoryCache;
 
-        public CommitmentWriteHandler(IEntityRepositoryCache<Model.Commitment, Guid> repositoryCache)
+        public CommitmentWriteHandler(IEntityRepositoryCache<TELTATRO.CRM.Core.Model.Commitment, Guid> repositoryCache)
         {
             _repositoryCache = repositoryCache;
         }
@@ -33,7 +33,7 @@ namespace TELTATRO.CRM.Core.Domain.Commitment.ReadModel.WriterHandlers
             // Status is set to Active here rather than read from the event, matching the
             // aggregate. DateCreated takes the event's Created time, not the time this handler
             // runs.
-            var entity = new Model.Commitment
+            var entity = new TELTATRO.CRM.Core.Model.Commitment
             {
                 _id = e.AggregateID,
                 OpportunityAggregateID = e.OpportunityAggregateID,
