@@ -1,0 +1,66 @@
+using Newtonsoft.Json;
+using TELTATRO.CRM.Core.Domain.ActionQueue.Commands;
+using TELTATRO.CRM.Core.Domain.ActionQueue.Events;
+using TELTATRO.CRM.Core.Domain.ActionQueue.Model.ActionQueueParts;
+using TELTATRO.CRM.Core.Model;
+
+namespace TELTATRO.CRM.Core.Tests;
+
+public class ActionQueueTests
+{
+    private readonly Crm _crm = new();
+    private readonly Guid _id = Guid.NewGuid();
+
+    private async Task<QueuedAction> Row() => (await _crm.Row<QueuedAction>(_id))!;
+
+    [Fact]
+    public async Task Lifecycle_QueueApproveExecuteReopenRejectCancel()
+    {
+        await _crm.Send(new QueueAction { AggregateID = _id, OpportunityAggregateID = Guid.NewGuid(), ActionType = ActionType.SendProposal, Payload = "draft", AgentReasoning = "warm lead" });
+        var queued = await Row();
+        Assert.Equal(("Pending", "Medium", "SendProposal", "warm lead"), (queued.Status, queued.Priority, queued.ActionType, queued.AgentReasoning));
+
+        await _crm.Send(new ApproveAction { AggregateID = _id, DecidedBy = "bob" });
+        Assert.Equal(("Approved", "draft", "bob"), ((await Row()).Status, (await Row()).Payload, (await Row()).DecidedBy));
+        await _crm.Send(new ApproveAction { AggregateID = _id, ModifiedPayload = "final" });
+        Assert.Equal("final", (await Row()).Payload);
+
+        await _crm.Send(new ExecuteAction { AggregateID = _id });
+        Assert.Equal("Executed", (await Row()).Status);
+        Assert.NotNull((await Row()).ExecutedAt);
+
+        await _crm.Send(new ReopenAction { AggregateID = _id, ReopenedBy = "carol" });
+        var reopened = await Row();
+        Assert.Equal(("Pending", null, null, "carol"), (reopened.Status, reopened.DecidedBy, reopened.ExecutedAt, reopened.UpdatedBy));
+
+        await _crm.Send(new RejectAction { AggregateID = _id, DecidedBy = "dave", Reason = "no" });
+        Assert.Equal(("Rejected", "dave"), ((await Row()).Status, (await Row()).DecidedBy));
+
+        await _crm.Send(new ReopenAction { AggregateID = _id });
+        await _crm.Send(new CancelAction { AggregateID = _id, CancelledBy = "erin" });
+        Assert.Equal(("Cancelled", "erin"), ((await Row()).Status, (await Row()).DecidedBy));
+    }
+
+    [Fact]
+    public async Task Cancel_OnlyWhilePending()
+    {
+        await _crm.Send(new QueueAction { AggregateID = _id });
+        await _crm.Send(new ApproveAction { AggregateID = _id });
+        var events = await _crm.EventCount(_id);
+
+        await _crm.Send(new CancelAction { AggregateID = _id, CancelledBy = "erin" });
+
+        Assert.Equal(events, await _crm.EventCount(_id));
+        Assert.Equal("Approved", (await Row()).Status);
+    }
+
+    [Fact]
+    public async Task AgentReasoning_IsStoredUnderItsJsonName()
+    {
+        Assert.Contains("\"HerbertReasoning\":\"why\"", JsonConvert.SerializeObject(new ActionQueued { AgentReasoning = "why" }));
+        Assert.Equal("why", JsonConvert.DeserializeObject<ActionQueued>("{\"HerbertReasoning\":\"why\"}")!.AgentReasoning);
+
+        await _crm.Send(new QueueAction { AggregateID = _id, AgentReasoning = "replayed" });
+        Assert.Equal("replayed", ((ActionQueued)(await _crm.Sender.EventStore.GetEvents(Crm.Tenant, _id))[0]).AgentReasoning);
+    }
+}

@@ -1,0 +1,73 @@
+using Newtonsoft.Json;
+using TELTATRO.CRM.Core.Domain.Journey.Commands;
+using TELTATRO.CRM.Core.Domain.Journey.Model;
+using TELTATRO.CRM.Core.Domain.Journey.Model.JourneyParts;
+using TELTATRO.CRM.Core.Model;
+
+namespace TELTATRO.CRM.Core.Tests;
+
+public class JourneyTests
+{
+    private readonly Crm _crm = new();
+    private readonly Guid _id = Guid.NewGuid();
+
+    private Task Assign() => _crm.Send(new AssignSequence
+    {
+        AggregateID = _id, OpportunityAggregateID = Guid.NewGuid(), TemplateName = "Outbound", TotalSteps = 3,
+        Steps = [new() { StepNumber = 1, Name = "Intro" }, new() { StepNumber = 2, Name = "Demo" }, new() { StepNumber = 3, Name = "Close" }]
+    });
+
+    private async Task<SequenceInstance> Row() => (await _crm.Row<SequenceInstance>(_id))!;
+
+    [Fact]
+    public async Task AssignFollowUpAdvanceGoToAndComplete()
+    {
+        await Assign();
+        Assert.Equal((1, "PendingDraft", true), ((await Row()).CurrentStep, (await Row()).StepStatus, (await Row()).IsActive));
+
+        await _crm.Send(new QueueFollowUp { AggregateID = _id });
+        await _crm.Send(new QueueFollowUp { AggregateID = _id });
+        Assert.Equal((2, "FollowUpDue"), ((await Row()).FollowUpCount, (await Row()).StepStatus));
+
+        await _crm.Send(new AdvanceSequence { AggregateID = _id, Trigger = SequenceAdvanceTrigger.MeetingHeld });
+        Assert.Equal((2, 0, "PendingDraft"), ((await Row()).CurrentStep, (await Row()).FollowUpCount, (await Row()).StepStatus));
+        await _crm.Send(new QueueFollowUp { AggregateID = _id });
+        Assert.Equal(1, (await Row()).FollowUpCount);
+
+        await _crm.Send(new GoToStep { AggregateID = _id, StepNumber = 3 });
+        await _crm.Send(new AdvanceSequence { AggregateID = _id });
+        Assert.Equal((3, "Completed", false), ((await Row()).CurrentStep, (await Row()).StepStatus, (await Row()).IsActive));
+        var journey = await _crm.Load<CustomerJourney>(_id);
+        Assert.Equal((3, SequenceStepStatus.Completed, false), (journey.CurrentStep, journey.StepStatus, journey.IsActive));
+    }
+
+    [Fact]
+    public async Task InsertCustomStep_RenumbersTheStepsAfterIt()
+    {
+        await Assign();
+        await _crm.Send(new InsertCustomStep { AggregateID = _id, AfterStep = 1, Name = "Case study", ActionType = "Email" });
+
+        var steps = JsonConvert.DeserializeObject<List<SequenceStep>>((await Row()).Steps!)!;
+        Assert.Equal(["1 Intro", "2 Case study", "3 Demo", "4 Close"], steps.Select(s => $"{s.StepNumber} {s.Name}"));
+        Assert.True(steps[1].IsCustom);
+        Assert.Equal(4, (await Row()).TotalSteps);
+        var journey = await _crm.Load<CustomerJourney>(_id);
+        Assert.Equal((4, "Case study"), (journey.TotalSteps, journey.Steps[1].Name));
+        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => _crm.Send(new InsertCustomStep { AggregateID = _id, AfterStep = 5 }));
+    }
+
+    [Fact]
+    public async Task PauseResumeAndCancel()
+    {
+        await Assign();
+        await _crm.Send(new QueueFollowUp { AggregateID = _id });
+        await _crm.Send(new PauseSequence { AggregateID = _id });
+        Assert.Equal(("Paused", true), ((await Row()).StepStatus, (await Row()).IsActive));
+
+        await _crm.Send(new ResumeSequence { AggregateID = _id });
+        Assert.Equal(("PendingDraft", 1), ((await Row()).StepStatus, (await Row()).FollowUpCount));
+
+        await _crm.Send(new CancelSequence { AggregateID = _id, Reason = "lost" });
+        Assert.Equal(("Cancelled", false), ((await Row()).StepStatus, (await Row()).IsActive));
+    }
+}
