@@ -21,24 +21,28 @@ public class ActionQueueTests
         Assert.Equal(("Pending", "Medium", "SendProposal", "warm lead"), (queued.Status, queued.Priority, queued.ActionType, queued.AgentReasoning));
 
         await _crm.Send(new ApproveAction { AggregateID = _id, DecidedBy = "bob" });
-        Assert.Equal(("Approved", "draft", "bob"), ((await Row()).Status, (await Row()).Payload, (await Row()).DecidedBy));
+        var approved = await Row();
+        Assert.Equal(("Approved", "draft", "bob"), (approved.Status, approved.Payload, approved.DecidedBy));
         await _crm.Send(new ApproveAction { AggregateID = _id, ModifiedPayload = "final" });
         Assert.Equal("final", (await Row()).Payload);
 
         await _crm.Send(new ExecuteAction { AggregateID = _id });
-        Assert.Equal("Executed", (await Row()).Status);
-        Assert.NotNull((await Row()).ExecutedAt);
+        var executed = await Row();
+        Assert.Equal("Executed", executed.Status);
+        Assert.NotNull(executed.ExecutedAt);
 
         await _crm.Send(new ReopenAction { AggregateID = _id, ReopenedBy = "carol" });
         var reopened = await Row();
         Assert.Equal(("Pending", null, null, "carol"), (reopened.Status, reopened.DecidedBy, reopened.ExecutedAt, reopened.UpdatedBy));
 
         await _crm.Send(new RejectAction { AggregateID = _id, DecidedBy = "dave", Reason = "no" });
-        Assert.Equal(("Rejected", "dave"), ((await Row()).Status, (await Row()).DecidedBy));
+        var rejected = await Row();
+        Assert.Equal(("Rejected", "dave"), (rejected.Status, rejected.DecidedBy));
 
         await _crm.Send(new ReopenAction { AggregateID = _id });
         await _crm.Send(new CancelAction { AggregateID = _id, CancelledBy = "erin" });
-        Assert.Equal(("Cancelled", "erin"), ((await Row()).Status, (await Row()).DecidedBy));
+        var cancelled = await Row();
+        Assert.Equal(("Cancelled", "erin"), (cancelled.Status, cancelled.DecidedBy));
     }
 
     [Fact]

@@ -20,14 +20,15 @@ public class CommitmentTests
     public async Task CreateFulfilAndChangeDeadline()
     {
         await _crm.Send(Create());
-        Assert.Equal(("Send pricing", Deadline, CommitmentStatus.Active), ((await Row()).Description, (await Row()).DeadlineAt, (await Row()).Status));
+        var row = await Row();
+        Assert.Equal(("Send pricing", Deadline, CommitmentStatus.Active), (row.Description, row.DeadlineAt, row.Status));
 
         var later = Deadline.AddDays(3).ToLocalTime();
         await _crm.Send(new UpdateCommitmentDeadline { AggregateID = _id, NewDeadlineAt = later });
         Assert.Equal(Deadline.AddDays(3), (await Row()).DeadlineAt);
 
         await _crm.Send(new FulfillCommitment { AggregateID = _id, FulfilledBy = "bob", FulfillmentEvidence = "sent" });
-        var row = await Row();
+        row = await Row();
         Assert.Equal((CommitmentStatus.Fulfilled, "bob", "sent"), (row.Status, row.FulfilledBy, row.FulfillmentEvidence));
     }
 

@@ -23,20 +23,24 @@ public class JourneyTests
     public async Task AssignFollowUpAdvanceGoToAndComplete()
     {
         await Assign();
-        Assert.Equal((1, "PendingDraft", true), ((await Row()).CurrentStep, (await Row()).StepStatus, (await Row()).IsActive));
+        var row = await Row();
+        Assert.Equal((1, "PendingDraft", true), (row.CurrentStep, row.StepStatus, row.IsActive));
 
         await _crm.Send(new QueueFollowUp { AggregateID = _id });
         await _crm.Send(new QueueFollowUp { AggregateID = _id });
-        Assert.Equal((2, "FollowUpDue"), ((await Row()).FollowUpCount, (await Row()).StepStatus));
+        row = await Row();
+        Assert.Equal((2, "FollowUpDue"), (row.FollowUpCount, row.StepStatus));
 
         await _crm.Send(new AdvanceSequence { AggregateID = _id, Trigger = SequenceAdvanceTrigger.MeetingHeld });
-        Assert.Equal((2, 0, "PendingDraft"), ((await Row()).CurrentStep, (await Row()).FollowUpCount, (await Row()).StepStatus));
+        row = await Row();
+        Assert.Equal((2, 0, "PendingDraft"), (row.CurrentStep, row.FollowUpCount, row.StepStatus));
         await _crm.Send(new QueueFollowUp { AggregateID = _id });
         Assert.Equal(1, (await Row()).FollowUpCount);
 
         await _crm.Send(new GoToStep { AggregateID = _id, StepNumber = 3 });
         await _crm.Send(new AdvanceSequence { AggregateID = _id });
-        Assert.Equal((3, "Completed", false), ((await Row()).CurrentStep, (await Row()).StepStatus, (await Row()).IsActive));
+        row = await Row();
+        Assert.Equal((3, "Completed", false), (row.CurrentStep, row.StepStatus, row.IsActive));
         var journey = await _crm.Load<CustomerJourney>(_id);
         Assert.Equal((3, SequenceStepStatus.Completed, false), (journey.CurrentStep, journey.StepStatus, journey.IsActive));
     }
@@ -62,12 +66,15 @@ public class JourneyTests
         await Assign();
         await _crm.Send(new QueueFollowUp { AggregateID = _id });
         await _crm.Send(new PauseSequence { AggregateID = _id });
-        Assert.Equal(("Paused", true), ((await Row()).StepStatus, (await Row()).IsActive));
+        var row = await Row();
+        Assert.Equal(("Paused", true), (row.StepStatus, row.IsActive));
 
         await _crm.Send(new ResumeSequence { AggregateID = _id });
-        Assert.Equal(("PendingDraft", 1), ((await Row()).StepStatus, (await Row()).FollowUpCount));
+        row = await Row();
+        Assert.Equal(("PendingDraft", 1), (row.StepStatus, row.FollowUpCount));
 
         await _crm.Send(new CancelSequence { AggregateID = _id, Reason = "lost" });
-        Assert.Equal(("Cancelled", false), ((await Row()).StepStatus, (await Row()).IsActive));
+        row = await Row();
+        Assert.Equal(("Cancelled", false), (row.StepStatus, row.IsActive));
     }
 }
