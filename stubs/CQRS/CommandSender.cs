@@ -94,18 +94,8 @@ public class CommandSender : ICommandSender
         }
     }
 
-    private static object? Invoke(Type interfaceType, string method, object target, params object[] arguments)
-    {
-        try
-        {
-            return interfaceType.GetMethod(method)!.Invoke(target, arguments);
-        }
-        catch (TargetInvocationException ex) when (ex.InnerException is not null)
-        {
-            System.Runtime.ExceptionServices.ExceptionDispatchInfo.Throw(ex.InnerException);
-            throw;
-        }
-    }
+    private static object? Invoke(Type interfaceType, string method, object target, params object[] arguments) =>
+        interfaceType.GetMethod(method)!.Invoke(target, BindingFlags.DoNotWrapExceptions, null, arguments, null);
 
     private List<object> Subscribers() => _subscribers ??= _types
         .Where(t => t.GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ISubscribeToAsync<>)))
