@@ -25,13 +25,14 @@ public class ActivityTests
         await _crm.Send(new UpdateOpportunityStage { AggregateID = opp, NewStage = OpportunityStage.Qualified });
         await _crm.Send(new DisqualifyOpportunity { AggregateID = opp, Reason = DisqualificationReason.NoBudget, Note = " later " });
         await _crm.Send(new AssignSequence { AggregateID = journey, OpportunityAggregateID = opp, TemplateName = "Nurture", TotalSteps = 2 });
+        await _crm.Send(new AdvanceSequence { AggregateID = journey });
         await _crm.Send(new QueueAction { AggregateID = action, OpportunityAggregateID = opp, ActionType = ActionType.ScheduleCall, Priority = ActionPriority.High, AgentReasoning = "asked" });
         await _crm.Send(new ApproveAction { AggregateID = action, DecidedBy = "bob" });
         await _crm.Send(new ReopenAction { AggregateID = action });
 
         var timeline = (await _crm.Rows<ActivityEvent>()).ToDictionary(a => a.EventType!);
         Assert.Equal(["ActionApproved", "ActionQueued", "CompanyCreated", "ContactAdded", "LeadNotesUpdated", "OpportunityCreated",
-            "OpportunityDisqualified", "SequenceAssigned", "StageChanged"], timeline.Keys.Order());
+            "OpportunityDisqualified", "SequenceAdvanced", "SequenceAssigned", "StageChanged"], timeline.Keys.Order());
         Assert.Equal("Contact added: Grace Hopper (Decision Maker)", timeline["ContactAdded"].Summary);
         Assert.Equal(new string('n', 80) + "...", timeline["LeadNotesUpdated"].Detail);
         Assert.Equal((account, opp), (timeline["OpportunityCreated"].CompanyAggregateID, timeline["OpportunityCreated"].OpportunityAggregateID));
@@ -39,7 +40,8 @@ public class ActivityTests
         Assert.Equal(("Disqualified from Qualified: No budget", "later"), (timeline["OpportunityDisqualified"].Summary, timeline["OpportunityDisqualified"].Detail));
         Assert.Equal(("Sequence assigned: Nurture at step 1", (Guid?)opp), (timeline["SequenceAssigned"].Summary, timeline["SequenceAssigned"].OpportunityAggregateID));
         Assert.Equal(("Action queued: ScheduleCall (High)", "asked"), (timeline["ActionQueued"].Summary, timeline["ActionQueued"].Detail));
-        Assert.Equal(("Action approved by bob", (Guid?)action), (timeline["ActionApproved"].Summary, timeline["ActionApproved"].OpportunityAggregateID));
+        Assert.Equal((Guid?)opp, timeline["SequenceAdvanced"].OpportunityAggregateID);
+        Assert.Equal(("Action approved by bob", (Guid?)opp), (timeline["ActionApproved"].Summary, timeline["ActionApproved"].OpportunityAggregateID));
     }
 
     [Fact]

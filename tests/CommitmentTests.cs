@@ -1,7 +1,9 @@
 using TELTATRO.CQRS.Core.Base;
 using TELTATRO.Common.ErrorHandling.Exceptions;
 using TELTATRO.CRM.Core.Domain.Commitment.Commands;
+using TELTATRO.CRM.Core.Domain.Commitment.Events;
 using TELTATRO.CRM.Core.Domain.Commitment.Model.CommitmentParts;
+using TELTATRO.CRM.Core.Domain.Commitment.ReadModel.WriterHandlers;
 using TELTATRO.CRM.Core.Model;
 
 namespace TELTATRO.CRM.Core.Tests;
@@ -30,6 +32,12 @@ public class CommitmentTests
         await _crm.Send(new FulfillCommitment { AggregateID = _id, FulfilledBy = "bob", FulfillmentEvidence = "sent" });
         row = await Row();
         Assert.Equal((CommitmentStatus.Fulfilled, "bob", "sent"), (row.Status, row.FulfilledBy, row.FulfillmentEvidence));
+
+        // A redelivered creation event leaves the fulfilled row as it is.
+        var created = (CommitmentCreated)(await _crm.Sender.EventStore.GetEvents(Crm.Tenant, _id))[0];
+        await new CommitmentWriteHandler(_crm.Sender.RepositoryCache<Commitment>()).Apply(created, Crm.Tenant);
+        row = await Row();
+        Assert.Equal((CommitmentStatus.Fulfilled, "bob"), (row.Status, row.FulfilledBy));
     }
 
     [Fact]

@@ -49,14 +49,15 @@ public class JourneyTests
     public async Task InsertCustomStep_RenumbersTheStepsAfterIt()
     {
         await Assign();
+        await _crm.Send(new AdvanceSequence { AggregateID = _id });
         await _crm.Send(new InsertCustomStep { AggregateID = _id, AfterStep = 1, Name = "Case study", ActionType = "Email" });
 
         var steps = JsonConvert.DeserializeObject<List<SequenceStep>>((await Row()).Steps!)!;
         Assert.Equal(["1 Intro", "2 Case study", "3 Demo", "4 Close"], steps.Select(s => $"{s.StepNumber} {s.Name}"));
         Assert.True(steps[1].IsCustom);
-        Assert.Equal(4, (await Row()).TotalSteps);
+        Assert.Equal((4, 3), ((await Row()).TotalSteps, (await Row()).CurrentStep));
         var journey = await _crm.Load<CustomerJourney>(_id);
-        Assert.Equal((4, "Case study"), (journey.TotalSteps, journey.Steps[1].Name));
+        Assert.Equal((4, "Case study", 3), (journey.TotalSteps, journey.Steps[1].Name, journey.CurrentStep));
         await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => _crm.Send(new InsertCustomStep { AggregateID = _id, AfterStep = 5 }));
     }
 

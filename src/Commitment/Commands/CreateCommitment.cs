@@ -11,7 +11,6 @@ namespace TELTATRO.CRM.Core.Domain.Commitment.Commands
     {
         #region Additional Properties
 
-        [Required]
         public Guid? OpportunityAggregateID { get; set; }
         [Required]
         public Guid? CompanyAggregateID { get; set; }

@@ -50,8 +50,9 @@ public class CustomerJourney : Aggregate,
     public int SequenceTemplateID { get; set; }
     public string TemplateName { get; set; } = "";
     /// <summary>
-    /// One-based position of the step in progress, and only SequenceStepEntered sets it. GoToStep
-    /// checks no range, so this value can fall outside 1 to TotalSteps.
+    /// One-based position of the step in progress, set by SequenceStepEntered and moved up by a
+    /// custom step inserted before it. GoToStep checks no range, so this value can fall outside 1
+    /// to TotalSteps.
     /// </summary>
     public int CurrentStep { get; set; }
 
@@ -176,7 +177,11 @@ public class CustomerJourney : Aggregate,
         };
 
         // Build the full updated steps list — insert and renumber
-        var updatedSteps = new List<SequenceStep>(Steps);
+        var updatedSteps = Steps.Select(s => new SequenceStep
+        {
+            StepNumber = s.StepNumber, Name = s.Name, ActionType = s.ActionType,
+            Channel = s.Channel, WaitFor = s.WaitFor, IsCustom = s.IsCustom
+        }).ToList();
         // The list index equals AfterStep because steps are one-based. With steps 1 to 4 and
         // AfterStep 2, the new step lands at index 2 and becomes step 3, and the old steps 3 and 4
         // become 4 and 5. A negative AfterStep, or one larger than the step count, makes Insert
@@ -342,11 +347,14 @@ public class CustomerJourney : Aggregate,
 
     /// <summary>
     /// Replaces the whole list with the renumbered one from the event, so replay gives the same
-    /// numbering whatever list was held before.
+    /// numbering whatever list was held before. A step inserted before the current one moves the
+    /// current step's number up with it.
     /// </summary>
     public void Apply(CustomStepInserted e)
     {
         Steps = e.UpdatedSteps;
         TotalSteps = e.NewTotalSteps;
+        if (e.AfterStep < CurrentStep)
+            CurrentStep++;
     }
 }

@@ -50,9 +50,13 @@ namespace TELTATRO.CRM.Core.Domain.Activity.ReadModel.WriterHandlers
 		ISubscribeToAsync<ActionExecuted>
 	{
 		private readonly IEntityRepositoryCache<ActivityEvent, Guid> _repoCache;
+		private readonly IEntityRepositoryCache<QueuedAction, Guid> _actionRepoCache;
+		private readonly IEntityRepositoryCache<SequenceInstance, Guid> _sequenceRepoCache;
 
-		public ActivityEventWriteHandler(IEntityRepositoryCache<ActivityEvent, Guid> repoCache)
-		{ _repoCache = repoCache; }
+		public ActivityEventWriteHandler(IEntityRepositoryCache<ActivityEvent, Guid> repoCache,
+			IEntityRepositoryCache<QueuedAction, Guid> actionRepoCache,
+			IEntityRepositoryCache<SequenceInstance, Guid> sequenceRepoCache)
+		{ _repoCache = repoCache; _actionRepoCache = actionRepoCache; _sequenceRepoCache = sequenceRepoCache; }
 
 		/// <summary>
 		/// The entry's key is the event ID, so redelivering or replaying the same event overwrites
@@ -77,6 +81,17 @@ namespace TELTATRO.CRM.Core.Domain.Activity.ReadModel.WriterHandlers
 			};
 			await repo.Upsert(act, false);
 		}
+
+		/// <summary>
+		/// Later action and journey events carry only their own aggregate's key; the opportunity is
+		/// read from the QueuedAction or SequenceInstance row written when the action was queued or
+		/// the sequence assigned.
+		/// </summary>
+		private async Task<Guid?> ActionOpportunity(string tenantCode, Guid actionID) =>
+			(await (await _actionRepoCache.GetRepositoryForTenant(tenantCode)).GetByID(actionID))?.OpportunityAggregateID;
+
+		private async Task<Guid?> SequenceOpportunity(string tenantCode, Guid sequenceID) =>
+			(await (await _sequenceRepoCache.GetRepositoryForTenant(tenantCode)).GetByID(sequenceID))?.OpportunityAggregateID;
 
 		// ── Account events ────────────────────────────────────────────────────
 
@@ -213,37 +228,37 @@ namespace TELTATRO.CRM.Core.Domain.Activity.ReadModel.WriterHandlers
 
 		/// <summary>
 		/// Apart from SequenceAssigned, which uses e.OpportunityAggregateID, journey events store
-		/// e.AggregateID in the opportunity link.
+		/// the opportunity of the SequenceInstance row keyed by e.AggregateID in the opportunity link.
 		/// </summary>
 		public async Task Apply(SequenceAdvanced e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"SequenceAdvanced", $"Sequence advanced: step {e.FromStep} → {e.ToStep} ({e.Trigger})",
 				null, e.CreatedBy, e.Created);
 
 		public async Task Apply(SequencePaused e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"SequencePaused", "Sequence paused", null, e.CreatedBy, e.Created);
 
 		public async Task Apply(SequenceResumed e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"SequenceResumed", "Sequence resumed", null, e.CreatedBy, e.Created);
 
 		public async Task Apply(SequenceCompleted e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"SequenceCompleted", "Sequence completed", null, e.CreatedBy, e.Created);
 
 		public async Task Apply(SequenceCancelled e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"SequenceCancelled", "Sequence cancelled",
 				e.Reason, e.CreatedBy, e.Created);
 
 		public async Task Apply(FollowUpQueued e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"FollowUpQueued", $"Follow-up #{e.FollowUpCount} queued for step {e.StepNumber}",
 				null, e.CreatedBy, e.Created);
 
 		public async Task Apply(CustomStepInserted e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await SequenceOpportunity(tenantCode, e.AggregateID),
 				"CustomStepInserted",
 				$"Custom step inserted after step {e.AfterStep}: {e.NewStep.Name}",
 				e.NewStep.ActionType, e.CreatedBy, e.Created);
@@ -256,21 +271,21 @@ namespace TELTATRO.CRM.Core.Domain.Activity.ReadModel.WriterHandlers
 				e.AgentReasoning, e.CreatedBy, e.Created);
 
 		/// <summary>
-		/// Approve, reject and execute store e.AggregateID, the key of the QueuedAction row, in the
-		/// opportunity link. ActionQueued stores e.OpportunityAggregateID there instead.
+		/// Approve, reject and execute store the opportunity of the QueuedAction row keyed by
+		/// e.AggregateID in the opportunity link, as ActionQueued stores e.OpportunityAggregateID.
 		/// </summary>
 		public async Task Apply(ActionApproved e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await ActionOpportunity(tenantCode, e.AggregateID),
 				"ActionApproved", $"Action approved by {e.DecidedBy}",
 				null, e.CreatedBy, e.Created);
 
 		public async Task Apply(ActionRejected e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await ActionOpportunity(tenantCode, e.AggregateID),
 				"ActionRejected", $"Action rejected by {e.DecidedBy}",
 				e.Reason, e.CreatedBy, e.Created);
 
 		public async Task Apply(ActionExecuted e, string tenantCode) =>
-			await Log(tenantCode, e.ID, null, e.AggregateID,
+			await Log(tenantCode, e.ID, null, await ActionOpportunity(tenantCode, e.AggregateID),
 				"ActionExecuted", "Action executed",
 				null, e.CreatedBy, e.Created);
 	}

@@ -1,9 +1,9 @@
 /*
  * Keeps the per-tenant commitment read model in step with commitment events. Creation builds a
  * full row keyed by the aggregate ID and upserts it, so handling the same creation event twice
- * leaves a single row. The fulfil, cancel and deadline handlers load that row, change only their
- * own fields plus UpdatedBy, and write it back. They depend on the creation row already being
- * there.
+ * leaves a single row, and leaves what later events wrote to that row as it is. The fulfil,
+ * cancel and deadline handlers load that row, change only their own fields plus UpdatedBy, and
+ * write it back. They depend on the creation row already being there.
  */
 using TELTATRO.CQRS.Core.ReadModel;
 using TELTATRO.CRM.Core.Domain.Commitment.Events;
@@ -29,6 +29,10 @@ namespace TELTATRO.CRM.Core.Domain.Commitment.ReadModel.WriterHandlers
         public async Task Apply(CommitmentCreated e, string tenantCode)
         {
             var repo = await _repositoryCache.GetRepositoryForTenant(tenantCode);
+            // A row already written from this same event (same Created time) is not rebuilt.
+            var existing = await repo.GetByID(e.AggregateID);
+            if (existing != null && existing.DateCreated == e.Created)
+                return;
 
             // Status is set to Active here rather than read from the event, matching the
             // aggregate. DateCreated takes the event's Created time, not the time this handler

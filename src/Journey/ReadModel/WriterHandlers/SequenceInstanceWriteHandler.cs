@@ -115,9 +115,12 @@ public class SequenceInstanceWriteHandler :
         var existing = await repo.GetByID(e.AggregateID);
         if (existing == null) return;
 
-        // The whole step list and total are replaced from the event, not patched.
+        // The whole step list and total are replaced from the event, not patched; a step inserted
+        // before the current one moves the current step's number up with it.
         existing.Steps      = JsonConvert.SerializeObject(e.UpdatedSteps);
         existing.TotalSteps = e.NewTotalSteps;
+        if (e.AfterStep < existing.CurrentStep)
+            existing.CurrentStep++;
         existing.DateUpdated = e.Created;
         existing.UpdatedBy  = e.CreatedBy;
         await repo.Update(existing);
