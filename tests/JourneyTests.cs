@@ -52,10 +52,11 @@ public class JourneyTests
         await _crm.Send(new AdvanceSequence { AggregateID = _id });
         await _crm.Send(new InsertCustomStep { AggregateID = _id, AfterStep = 1, Name = "Case study", ActionType = "Email" });
 
-        var steps = JsonConvert.DeserializeObject<List<SequenceStep>>((await Row()).Steps!)!;
+        var row = await Row();
+        var steps = JsonConvert.DeserializeObject<List<SequenceStep>>(row.Steps!)!;
         Assert.Equal(["1 Intro", "2 Case study", "3 Demo", "4 Close"], steps.Select(s => $"{s.StepNumber} {s.Name}"));
         Assert.True(steps[1].IsCustom);
-        Assert.Equal((4, 3), ((await Row()).TotalSteps, (await Row()).CurrentStep));
+        Assert.Equal((4, 3), (row.TotalSteps, row.CurrentStep));
         var journey = await _crm.Load<CustomerJourney>(_id);
         Assert.Equal((4, "Case study", 3), (journey.TotalSteps, journey.Steps[1].Name, journey.CurrentStep));
         await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => _crm.Send(new InsertCustomStep { AggregateID = _id, AfterStep = 5 }));
