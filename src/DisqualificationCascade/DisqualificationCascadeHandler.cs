@@ -40,10 +40,10 @@ namespace TELTATRO.CRM.Core.Domain.DisqualificationCascade
 
             // 1. Pause active sequences
             var sequenceRepo = await _sequenceRepoCache.GetRepositoryForTenant(tenantCode);
-            var aggregate = await sequenceRepo.GetAll();
+            var allSequences = await sequenceRepo.GetAll();
             // Sequences already marked Paused in the read model get no further pause command. The
             // StepStatus comparison is exact and case-sensitive.
-            var activeSequences = aggregate
+            var activeSequences = allSequences
                 .Where(s => s.OpportunityAggregateID == e.AggregateID
                     && s.IsActive
                     && s.StepStatus != "Paused")
