@@ -35,7 +35,7 @@ namespace TELTATRO.CRM.Core.Domain.Opportunity.Model.OpportunityParts
     }
 
     /// <summary>
-    /// The Active-vs-Dormant split as data (C35.01b). Terminal stages are dormant;
+    /// The Active-vs-Dormant split as data. Terminal stages are dormant;
     /// everything else is active. Kept beside the enum so a plain enum dependency
     /// cannot drift from these lists.
     /// </summary>
